@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PopsicleObject : BuildingObject {
+
+
+	void Start () {
+        name = "PopsicleStick";         //Name the popsicle for reference
+	}
+}

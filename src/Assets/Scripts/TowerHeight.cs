@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TowerHeight : MonoBehaviour {
+    private float maxHeight;
+
+    public void CheckMaxHeight() {
+        
+    }
+}
