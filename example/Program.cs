@@ -55,12 +55,16 @@ public static class Game
                 case "up": Input.Release(Button(Word(words, 1))); break;
                 case "scroll": Input.Scroll(Number(Word(words, 1))); break;
                 case "wait": frames = Math.Max(1, (int)Math.Round(Number(Word(words, 1)) / Time.deltaTime)); break;
-                case "show": output = words.Length > 1 ? Describe(Any(words[1])) : Show(); break;
+                case "show": break;
                 default: throw new ArgumentException("unknown command '" + words[0] + "'");
             }
             for (int i = 0; i < frames; i++)
             {
                 Engine.Frame();
+            }
+            if (words[0] == "show")
+            {
+                output = words.Length > 1 ? Describe(Any(words[1])) : Show();
             }
         }
         catch (Exception e)
@@ -144,7 +148,7 @@ public static class Game
     // What the player sees: the active objects under their parents, with texts, fills, colours and piece positions
     static string Show()
     {
-        var text = new StringBuilder();
+        var text = new StringBuilder("(volume " + Format(AudioListener.volume) + ")\n");
         foreach (GameObject go in Engine.Objects.Where(g => g.transform.parent == null && g.activeInHierarchy).ToList())
         {
             Show(go, "", text);

@@ -79,7 +79,7 @@ public static class Scene
             levelButtons[i].AddComponent<Image>();
             for (int s = 1; s <= 3; s++)
             {
-                Panel("Level" + (i + 1) + "Star" + s, levelButtons[i]).AddComponent<Image>().color = StarColor;
+                Panel("Level" + (i + 1) + "Star" + s, levelButtons[i]).AddComponent<Image>().color = i < 4 ? StarColor : new Color(1f, 0.8f, 0f, 0.25f);
             }
         }
         // Free build is always open and earns no stars: Menu shades the story levels only
@@ -218,13 +218,13 @@ public static class Scene
     {
         BuildingObject cube = Piece<CubeObject>("Cube", new Vector3(0.3f, 0.3f, 0.2f));
         BuildingObject dice = Piece<Dice>("Dice", new Vector3(0.2f, 0.2f, 0.2f));
-        BuildingObject cards = Piece<Cards>("Cards", new Vector3(0.5f, 0.06f, 0.2f), 2.5f);
+        BuildingObject cards = Piece<Cards>("Cards", new Vector3(0.5f, 0.06f, 0.2f), 2f);
         // Cards.Place leaves the collider as it is: the cards' own collider is solid from the start
         cards.GetComponent<Collider>().isTrigger = false;
-        BuildingObject playingCard = Piece<PlayingCard>("PlayingCard", new Vector3(0.4f, 0.02f, 0.2f), 2.5f);
-        BuildingObject popsicle = Piece<PopsicleObject>("PopsicleStick", new Vector3(0.6f, 0.04f, 0.2f), 2.5f);
+        BuildingObject playingCard = Piece<PlayingCard>("PlayingCard", new Vector3(0.4f, 0.02f, 0.2f), 2f);
+        BuildingObject popsicle = Piece<PopsicleObject>("PopsicleStick", new Vector3(0.6f, 0.04f, 0.2f), 2f);
         BuildingObject sphere = Piece<SphereObject>("Sphere", new Vector3(0.25f, 0.25f, 0.2f));
-        BuildingObject straw = Piece<StrawObject>("Straw", new Vector3(0.7f, 0.06f, 0.2f), 2.5f);
+        BuildingObject straw = Piece<StrawObject>("Straw", new Vector3(0.7f, 0.06f, 0.2f), 2f);
         straw.gameObject.AddComponent<HingeJoint>();
         straw.gameObject.AddComponent<ConnectStraws>();
         GameObject end = Make("StrawEnd");
@@ -276,7 +276,7 @@ public static class Scene
         renderer.materials = new[] { renderer.material, renderer.material, renderer.material };
         go.AddComponent<Rigidbody>();
         Box(go, size, true);
-        Box(go, size + new Vector3(0.04f, 0.04f, 0.04f), true);
+        Box(go, size + new Vector3(0.04f, 0.016f, 0.04f), true);
         go.AddComponent<Warp>().strength = strength;
         T piece = go.AddComponent<T>();
         if (typeof(T) == typeof(MarshmallowObject))
