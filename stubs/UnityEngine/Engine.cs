@@ -28,6 +28,7 @@ namespace UnityEngine
             PlayerPrefs.values.Clear();
             AudioListener.volume = 1f;
             Time.time = 0f;
+            Input.Reset();
             Load(sceneName);
         }
 
@@ -197,6 +198,13 @@ namespace UnityEngine
         }
 
         public static void Scroll(float amount) => scroll = amount;
+
+        internal static void Reset()
+        {
+            mouse = Vector3.zero;
+            Array.Clear(held);
+            EndFrame();
+        }
 
         internal static void EndFrame()
         {

@@ -344,8 +344,8 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                // Blocked: a fall comes to rest just above what is under it, any other move is undone
-                body.transform.position += axis == 1 && step < 0f ? new Vector3(0f, top + Rest - bottom, 0f) : -shift;
+                // Blocked: a fall comes to rest just above what is under it, never higher than it was; any other move is undone
+                body.transform.position += axis == 1 && step < 0f ? new Vector3(0f, Math.Min(top + Rest - bottom, -step), 0f) : -shift;
                 if (axis == 0) body.velocity.x = 0f;
                 if (axis == 1) body.velocity.y = 0f;
                 if (axis == 2) body.velocity.z = 0f;
