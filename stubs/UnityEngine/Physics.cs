@@ -8,7 +8,6 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
         FreezePositionZ = 8,
         FreezeRotationX = 16,
         FreezeRotationY = 32
@@ -120,7 +119,7 @@ namespace UnityEngine
         static HashSet<(Collider, Collider)> triggers = new HashSet<(Collider, Collider)>();
         static HashSet<(Collider, Collider)> touches = new HashSet<(Collider, Collider)>();
 
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
+        public static void IgnoreCollision(Collider a, Collider b, bool ignore)
         {
             if (ignore)
             {
