@@ -152,7 +152,9 @@ public static class Scene
         LineRenderer heightLine = Make("HeightLine").AddComponent<LineRenderer>();
         GameObject finishLine = Make("FinishLine", typeof(RectTransform));
         finishLine.AddComponent<FinishLine>().timeRequired = 1f;
-        Box(finishLine, new Vector3(10f, 0.1f, 0.1f), true);
+        Box(finishLine, new Vector3(10f, 0.1f, 1f), true);
+        // On "Ignore Raycast": neither the mouse nor a piece's Warp sees the line
+        finishLine.layer = 2;
 
         GameObject bcObject = Make("BuildingControl");
         BuildingControl bc = bcObject.AddComponent<BuildingControl>();

@@ -115,6 +115,8 @@ namespace UnityEngine
     public static class Physics
     {
         const float Gravity = 9.81f, Rest = 0.005f, Touch = 0.01f;
+        // Rays pass through layer 2, "Ignore Raycast", unless a mask names it
+        const int DefaultRaycastLayers = ~(1 << 2);
         static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
         static HashSet<(Collider, Collider)> triggers = new HashSet<(Collider, Collider)>();
         static HashSet<(Collider, Collider)> touches = new HashSet<(Collider, Collider)>();
@@ -133,12 +135,12 @@ namespace UnityEngine
             }
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask = ~0)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask = DefaultRaycastLayers)
         {
             return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = ~0)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = new RaycastHit();
             direction = direction.normalized;
