@@ -14,6 +14,9 @@ public class BuildingTests : GameTest
         Assert.Equal("1", Count("Dice"));
         Assert.True(dice.GetComponent<BuildingObject>().selected && BC.objectSelected);
         Assert.Equal((1f, 3f), (dice.transform.position.x, dice.transform.position.y), new Near(0.05f));
+        // Buying while a piece is held gives nothing and takes nothing
+        Play("click BuildingControl Buy Dice");
+        Assert.Equal("1", Count("Dice"));
 
         Play("up 0", "wait 1");
         Drop("Dice", 300);
@@ -36,7 +39,11 @@ public class BuildingTests : GameTest
 
         Play("up 0", "wait 1.5");
         Assert.InRange(Bottom(cube.gameObject), 1f, 1.01f);
-        GameObject dice = Drop("Dice", 300);
+        // Letting go of the mouse again leaves a falling piece falling
+        Play("mouse 300 450", "click BuildingControl Buy Dice", "up 0", "wait 0.3", "down 0", "up 0");
+        GameObject dice = Find("Dice");
+        Assert.True(dice.GetComponent<Rigidbody>().velocity.y < -3f);
+        Play("wait 1.5");
         float top = cube.GetComponent<Collider>().bounds.max.y;
         Assert.InRange(Bottom(dice), top, top + 0.01f);
 
@@ -140,9 +147,12 @@ public class BuildingTests : GameTest
     public void TheFinishLineShowsTheEndGameMenuAndTheBuildMenuSlides()
     {
         Begin(0);
-        Drop("Cube", 400);
-        Drop("Dice", 400);
-        Play("wait 0.5");
+        Drop("Cube", 370);
+        Drop("Cube", 430);
+        // Two pieces in the zone count its second down no faster than one
+        Play("mouse 370 450", "click BuildingControl Buy Dice", "up 0", "mouse 430 450", "click BuildingControl Buy Dice", "up 0", "wait 1.2");
+        Assert.False(Shown("EndGameMenu"));
+        Play("wait 0.8");
         Assert.True(Shown("EndGameMenu"));
         Assert.Equal(0f, Get<RectTransform>("EndGameMenu").anchoredPosition.x);
 

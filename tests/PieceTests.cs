@@ -18,12 +18,12 @@ public class PieceTests : GameTest
         Drop("Cube", 560);
         Assert.Equal("DirtyTable", Get<Renderer>("Table").material.name);
         Drop("Cube", 560);
-        Assert.Equal("StaticNoise", Get<AudioSource>("BackgroundMusic").clip.name);
+        Assert.Equal(("StaticNoise", true), (Get<AudioSource>("BackgroundMusic").clip.name, Get<AudioSource>("BackgroundMusic").isPlaying));
         Assert.True(Shown("LoseMenu") && !Shown("UI"));
 
         Play("click GM LoseToRestart", "wait 1.1");
         Assert.True(Shown("UI") && !Shown("LoseMenu"));
-        Assert.Equal((1f, "BackgroundMusic"), (Happiness, Get<AudioSource>("BackgroundMusic").clip.name));
+        Assert.Equal((1f, "BackgroundMusic", true), (Happiness, Get<AudioSource>("BackgroundMusic").clip.name, Get<AudioSource>("BackgroundMusic").isPlaying));
 
         Drop("Cube", 560);
         Drop("Cube", 560);
@@ -60,6 +60,13 @@ public class PieceTests : GameTest
     public void APieceCarryingMoreThanItsStrengthBreaksAndAStrongOneStays()
     {
         Begin(4);
+        // A piece on two others shares the load on it between them
+        GameObject[] feet = { Drop("Cube", 380), Drop("Cube", 420) };
+        Drop("PopsicleStick", 400);
+        Drop("Dice", 400);
+        Assert.All(feet, f => Assert.Equal(1.5f, f.GetComponent<Warp>().weightAbove));
+        Play("click GM Reset", "wait 1.1");
+
         GameObject card = Drop("PlayingCard", 340), cube = Drop("Cube", 460);
         ParticleSystem particles = card.GetComponent<BuildingObject>().ps;
         for (int i = 0; i < 3; i++)

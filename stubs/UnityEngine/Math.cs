@@ -168,6 +168,8 @@ namespace UnityEngine
     {
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
 
+        public static int Max(int a, int b) => Math.Max(a, b);
+
         public static bool Approximately(float a, float b)
         {
             return Math.Abs(a - b) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);

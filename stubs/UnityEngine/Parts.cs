@@ -9,8 +9,19 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
+        AudioClip current;
         public float pitch = 1f;
+
+        // Another clip stops what is playing
+        public AudioClip clip
+        {
+            get => current;
+            set
+            {
+                isPlaying = isPlaying && value == current;
+                current = value;
+            }
+        }
         public bool isPlaying { get; private set; }
 
         public void Play() => isPlaying = true;

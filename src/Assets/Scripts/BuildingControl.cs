@@ -209,6 +209,10 @@ public class BuildingControl : MonoBehaviour
             backgroundAudioSource.pitch = 1f;
 
             backgroundAudioSource.clip = backgroundMusic;
+            if (!backgroundAudioSource.isPlaying)
+            {
+                backgroundAudioSource.Play();
+            }
 
             couch.GetComponent<Renderer>().material = normalCouchMaterial;
             table.GetComponent<Renderer>().material = normalTableMaterial;
@@ -252,6 +256,7 @@ public class BuildingControl : MonoBehaviour
             backgroundAudioSource.pitch = 1f;
 
             backgroundAudioSource.clip = staticNoise;
+            backgroundAudioSource.Play();
         }
 
 
@@ -417,12 +422,7 @@ public class BuildingControl : MonoBehaviour
         if (!resetting)
         {
             buildingInstance = buildingMaterial.GetComponent<BuildingObject>();
-            if (amountOfObjects[buildingInstance.name] > 0)
-            {
-                amountOfObjects[buildingInstance.name] -= 1;
-                BuildingMenu.bm.UpdateText(buildingInstance);
-            }
-            else
+            if (amountOfObjects[buildingInstance.name] <= 0)
             {
                 StartCoroutine(ErrorMessage("You're out of this object!"));
                 return;
@@ -437,6 +437,8 @@ public class BuildingControl : MonoBehaviour
                 if (Physics.Raycast(ray, out hit, 100f))
                 {
                     materialInstance = Instantiate(buildingMaterial, new Vector3(hit.point.x, hit.point.y, -0.5f), Quaternion.identity);
+                    amountOfObjects[buildingInstance.name] -= 1;
+                    BuildingMenu.bm.UpdateText(buildingInstance);
 
                     materialInstance.GetComponent<Collider>().enabled = true;
                     buildingInstance = materialInstance.GetComponent<BuildingObject>();

@@ -115,13 +115,13 @@ public class BuildingObject : MonoBehaviour
             }
         }
 
-        //If you release the mouse, place/drop the piece
-        if (Input.GetMouseButtonUp(0) && canPlace)
+        //If you release the mouse, place/drop the selected piece
+        if (selected && Input.GetMouseButtonUp(0) && canPlace)
             {
                 Place();
             }
             //Else if you click on an invalid placement
-            else if (Input.GetMouseButtonDown(0) && !canPlace)
+            else if (selected && Input.GetMouseButtonDown(0) && !canPlace)
             {
                 StartCoroutine(BuildingControl.bc.ErrorMessage("Invalid Placement!"));
             }

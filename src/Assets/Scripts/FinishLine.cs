@@ -12,6 +12,9 @@ public class FinishLine : MonoBehaviour
     [SerializeField]
     private int objectsInTrigger;
 
+    //The time of the last physics step that counted down
+    private float lastStep;
+
 
     //If the player has won the level
     private bool win;
@@ -37,8 +40,9 @@ public class FinishLine : MonoBehaviour
     //If an object is on top of the object, stay there
     private void OnTriggerStay(Collider other)
     {
-        if (other.tag == "BuildingObject" && !win && !BuildingControl.bc.objectSelected)
+        if (other.tag == "BuildingObject" && !win && !BuildingControl.bc.objectSelected && lastStep != Time.time)
         {
+            lastStep = Time.time;
             timer -= Time.fixedDeltaTime;
 
             if(timer <= 0)

@@ -237,6 +237,8 @@ public class GameManager : MonoBehaviour {
     public void WinToSettings() {
         //Hide stars
         star1.GetComponent<BrowniePoint>().HideStar();
+        star2.GetComponent<BrowniePoint>().HideStar();
+        star3.GetComponent<BrowniePoint>().HideStar();
         if (!lastLevel) {
             currentLevel++;   //Set up the next level
             bc.SetObjects(levels[currentLevel].objects, levels[currentLevel].amounts, levels[currentLevel].heightToWin);

@@ -3,6 +3,7 @@ using UnityEngine;
 public class Warp : MonoBehaviour {
     private RaycastHit[] hits;			//Raycast that determines weight above
     private int objectsBelow = 1;
+    private int supporters = 1;         //Objects below that shared the weight above in the last frame
     public float strength = 300f;       //Breaking point
     [HideInInspector]
     public float weightAbove;			//Weight above
@@ -22,6 +23,7 @@ public class Warp : MonoBehaviour {
         if (Calculate(hit) > strength) {            //Calculate and compare to the strength to break
             GetComponent<BuildingObject>().Break();
         }
+        supporters = Mathf.Max(objectsBelow - 1, 1);
         objectsBelow = 1;           //These lines deal with the recursion of calculating the weight above
 	}
 
@@ -29,7 +31,7 @@ public class Warp : MonoBehaviour {
         weightAbove = 0;
         if (hit.transform && hit.transform.tag == "BuildingObject") {       //If we hit another object
             if (!hit.transform.GetComponent<BuildingObject>().selected && hit.transform.GetComponent<BuildingObject>().grounded) {      //If it's not selected and on the floor
-                weightAbove += hit.transform.GetComponent<Rigidbody>().mass + hit.transform.GetComponent<Warp>().GetWeightAbove()/objectsBelow;       //Add its weight
+                weightAbove += hit.transform.GetComponent<Rigidbody>().mass + hit.transform.GetComponent<Warp>().GetWeightAbove()/hit.transform.GetComponent<Warp>().supporters;       //Add its weight
                 
             }
         }
