@@ -149,7 +149,7 @@ public class BuildingTests : GameTest
         Begin(0);
         Drop("Cube", 370);
         Drop("Cube", 430);
-        // Two pieces in the zone count its second down no faster than one
+        // Two pieces in the zone count its one second down no faster than a single piece does
         Play("mouse 370 450", "click BuildingControl Buy Dice", "up 0", "mouse 430 450", "click BuildingControl Buy Dice", "up 0", "wait 1.2");
         Assert.False(Shown("EndGameMenu"));
         Play("wait 0.8");
