@@ -274,9 +274,9 @@ public class BuildingControl : MonoBehaviour
 
     }
 
-    public void RemoveGameObject(GameObject rb)
+    public void RemoveGameObject(GameObject obj)
     {
-        buildingObjects.Remove(rb);
+        buildingObjects.Remove(obj);
     }
 
         
